@@ -284,9 +284,8 @@ namespace KNmCerlaBD
         private void InicializaServer()
         {
             this.Set_Appserver(g_valueA, g_valueB);
-            // Only a return value of 1 is treated as failure. A lost connection or timeout during
-            // this login returns 0 and does not throw, so the retried call then runs on the new
-            // channel anyway.
+            // A refusal, a lost connection or a timeout during this login returns 1, and the
+            // retried call does not run.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
         }
@@ -297,8 +296,9 @@ namespace KNmCerlaBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call makes a new channel and replaces the old one without closing it. The
+            // Each call releases the old channel as Dispose does and makes a new one. The
             // contract requires a session, so any server-side session state starts over.
+            Dispose();
             com = new ServiceWrapper<IKNmCerlaWCF>(valueA, valueB).Channel;
         }
 
@@ -322,17 +322,17 @@ namespace KNmCerlaBD
             }
             catch (System.ServiceModel.CommunicationException ex)
             {              
-                // On a lost connection or timeout, this returns 0 with the exception message
-                // instead of throwing. Callers must read p_txtError as well as the return value.
+                // On a lost connection or timeout, this returns 1 with the exception message
+                // instead of throwing, as for a refused login.
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }            
             catch (Exception ex)
             {

@@ -183,7 +183,7 @@ public class KNmCerlaTests : IDisposable
     {
         Login();
         RestartServer();
-        Assert.Equal(0, cerla.ProgramLogin(new object[] { "ana" }, out data, out error));
+        Assert.Equal(1, cerla.ProgramLogin(new object[] { "ana" }, out data, out error));
         Assert.NotEmpty(error);
     }
 

@@ -12,10 +12,10 @@ namespace KNmCerlaBD
     {
 
         /// <summary>
-        /// Must be called first. valueA and valueB are passed through unchanged to ServiceWrapper
-        /// to build the channel.
+        /// Must be called first. The application server's host and port are passed through
+        /// unchanged to ServiceWrapper to build the channel.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

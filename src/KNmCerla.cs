@@ -38,8 +38,8 @@ namespace KNmCerlaBD
         /// Arguments of the last Set_Appserver call, kept so InicializaServer can rebuild the
         /// channel the same way.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
 #region IAppServer
         /// <summary>
@@ -283,7 +283,7 @@ namespace KNmCerlaBD
         /// </summary>
         private void InicializaServer()
         {
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_host, g_port);
             // A refusal, a lost connection or a timeout during this login returns 1, and the
             // retried call does not run.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -292,14 +292,14 @@ namespace KNmCerlaBD
 
 
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // Each call releases the old channel as Dispose does and makes a new one. The
             // contract requires a session, so any server-side session state starts over.
             Dispose();
-            com = new ServiceWrapper<IKNmCerlaWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKNmCerlaWCF>(host, port).Channel;
         }
 
    

@@ -3,19 +3,19 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Builds the client channel to the application server: valueA is its host name and valueB its
-    /// TCP port. The contract requires a session, hence NetTcpBinding; no security, since there are
-    /// no Windows credentials to send.
+    /// Builds the client channel to the application server from its host name and TCP port. The
+    /// contract requires a session, hence NetTcpBinding; no security, since there are no Windows
+    /// credentials to send.
     /// </summary>
     public class ServiceWrapper<T>
     {
-        private readonly string valueA;
-        private readonly string valueB;
+        private readonly string host;
+        private readonly string port;
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
-            this.valueA = valueA;
-            this.valueB = valueB;
+            this.host = host;
+            this.port = port;
         }
 
         public T Channel
@@ -23,7 +23,7 @@ namespace KactusDiscovery
             get
             {
                 return new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                    new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name)).CreateChannel();
+                    new EndpointAddress("net.tcp://" + host + ":" + port + "/" + typeof(T).Name)).CreateChannel();
             }
         }
     }

@@ -142,20 +142,20 @@ namespace KNmCerlaBD
 
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] g_data;
+            object[] l_data;
             // DBNull is sent as a one-element array holding "". Any other non-array value throws
             // InvalidCastException here, outside the try, so it is not turned into a COMException.
             if (Data is System.DBNull)
             {
-                g_data = new object[1];
-                g_data[0] = "";
+                l_data = new object[1];
+                l_data[0] = "";
             }
             else
-                g_data = (object[])Data;
+                l_data = (object[])Data;
 
             try
             {
-                return com.AS_DataRequest(ProviderName, g_data);
+                return com.AS_DataRequest(ProviderName, l_data);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -164,7 +164,7 @@ namespace KNmCerlaBD
             catch (System.ServiceModel.CommunicationException)
             {               
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, g_data);
+                return com.AS_DataRequest(ProviderName, l_data);
             }
             catch (System.TimeoutException ex)
             {

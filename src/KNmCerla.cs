@@ -467,8 +467,7 @@ namespace KNmCerlaBD
                 // The cast sits inside the try, so a non-array input is reported as a COMException
                 // naming InvalidCastException.
                 object[] l_aux = (object[])pDataIN;                
-                int ret = com.GenerarRMT(l_aux);                
-                return ret;
+                return com.GenerarRMT(l_aux);
             }
             catch (System.ServiceModel.FaultException ex)
             {
